@@ -250,5 +250,13 @@ namespace SCP_LethalOperation.Patches
                 }
             }
         }
+
+        [HarmonyPostfix]
+        public static void ResetLife()
+        {
+            DidGiveLife = false;
+            RunningLife = false;
+            WentToCompany = false;
+        }
     }
 }

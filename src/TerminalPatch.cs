@@ -20,6 +20,7 @@ namespace SCP_LethalOperation.Patches
             {
                 if (node.buyRerouteToMoon > -1)
                 {
+                    node = UnityEngine.Object.Instantiate(node);
                     node.displayText = "SHIP NAVIGATION ERROR\n\n" +
                         "SCP: FOUNDATION HAS DISABLED THIS FUNCTION!\n\n";
                     node.terminalEvent = "ERROR";

@@ -175,7 +175,8 @@ public static class Host
 
         Console.WriteLine("== J9 terminal lock: Terminal.LoadNewNodeIfAffordable, while the lifeline runs");
         Terminal terminal = Object.FindObjectOfType<Terminal>();
-        Route(terminal, new TerminalNode { displayText = "Routing autopilot to 85 Rend.", buyRerouteToMoon = 5 }, "route to a moon");
+        var rend = new TerminalNode { displayText = "Routing autopilot to 85 Rend.", buyRerouteToMoon = 5 };
+        Route(terminal, rend, "route to a moon");
         Route(terminal, new TerminalNode { displayText = "Ordered 1 shovel." }, "buy a shovel");
 
         Console.WriteLine("== J7 second firing");
@@ -186,6 +187,7 @@ public static class Host
         round.StartCoroutine(round.EndOfGame());
         Console.WriteLine($"  RunningLife {StartOfRoundPatch.RunningLife}, WentToCompany {StartOfRoundPatch.WentToCompany}, DidGiveLife {StartOfRoundPatch.DidGiveLife}, days left {TimeOfDay.Instance.daysUntilDeadline}");
         Route(terminal, new TerminalNode { displayText = "Ordered 1 shovel." }, "buy a shovel, no lifeline running");
+        Route(terminal, rend, "route to a moon, no lifeline running");
         Fire(round, "third");
 
         Console.WriteLine("== J10 corpse tax: DepositItemsDesk.SellItemsOnServer, on the server");
@@ -194,5 +196,10 @@ public static class Host
         desk.SellItemsOnServer();
         Console.WriteLine($"  notification: {HUDManager.Instance.globalNotificationText.text.Replace('\n', ' ')}");
         Console.WriteLine($"  warning sound playing {HUDManager.Instance.UIAudio.isPlaying}; credits {before} -> {terminal.groupCredits}; left on the counter: {string.Join(", ", desk.itemsOnCounter.Select(item => item.itemProperties.itemName))}");
+
+        Console.WriteLine("== J7 a new save in the same session: StartOfRound.Awake, then the deadline is reached");
+        round = BuildShip();
+        TimeOfDay.Instance.daysUntilDeadline = 0;
+        Fire(round, "first");
     }
 }

@@ -68,6 +68,10 @@ public class StartOfRound : NetworkBehaviour
     public GameObject shipAnimatorObject;
     public ShipLights shipRoomLights;
 
+    private void Awake()
+    {
+    }
+
     public void Update()
     {
     }
@@ -107,7 +111,7 @@ public class StartOfRound : NetworkBehaviour
     }
 }
 
-public class TerminalNode
+public class TerminalNode : ScriptableObject
 {
     public string displayText;
     public string terminalEvent;

@@ -38,6 +38,13 @@ namespace UnityEngine
             }
         }
 
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            var copy = (T)((Object)original).MemberwiseClone();
+            live.Add(copy);
+            return copy;
+        }
+
         public static T FindObjectOfType<T>() where T : Object
         {
             return live.OfType<T>().FirstOrDefault();
@@ -101,6 +108,10 @@ namespace UnityEngine
             components.Add(component);
             return component;
         }
+    }
+
+    public class ScriptableObject : Object
+    {
     }
 
     public class Component : Object

@@ -36,7 +36,7 @@ public class JobTests
     [Fact]
     public void J1_PluginLoadPatchesTheGameAndFillsItsFieldsFromTheBundles()
     {
-        Assert.Equal(8, Harmony.GetAllPatchedMethods().Count());
+        Assert.Equal(9, Harmony.GetAllPatchedMethods().Count());
         Assert.Equal(6, SCPBase.ShipIntros.Count);
         Assert.Equal(("scpradio6.ogg", "FinalDay.ogg"), (SCPBase.ShipFired.name, SCPBase.LastDayAnnounce.name));
         Assert.Equal((512, 256), (SCPBase.Decals.width, SCPBase.Decals.height));
@@ -173,7 +173,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_EndOfGameAfterTheCompanyTripCleansUpAndTheNextFiringFiresTheCrew()
+    public void J8_EndOfGameAfterTheCompanyTripCleansUpAndTheNextFiringFiresTheCrewUntilANewSave()
     {
         ResetLifeline();
         StartOfRoundPatch.RunningLife = StartOfRoundPatch.WentToCompany = true;
@@ -181,6 +181,10 @@ public class JobTests
         Assert.Equal((false, false, true, 1), (StartOfRoundPatch.RunningLife, StartOfRoundPatch.WentToCompany, StartOfRoundPatch.DidGiveLife, TimeOfDay.Instance.daysUntilDeadline));
         Round.FirePlayersAfterDeadlineClientRpc(new int[4]);
         Assert.True(Round.firingPlayersCutsceneRunning);
+        Object.Destroy(new GameObject("New save").AddComponent<StartOfRound>());
+        Round.firingPlayersCutsceneRunning = false;
+        Round.FirePlayersAfterDeadlineClientRpc(new int[4]);
+        Assert.False(Round.firingPlayersCutsceneRunning);
     }
 
     [Fact]
@@ -193,11 +197,12 @@ public class JobTests
         Terminal.LoadNewNodeIfAffordable(shovel);
         Assert.Null(Terminal.currentNode);
         Terminal.LoadNewNodeIfAffordable(route);
-        Assert.Same(route, Terminal.currentNode);
-        Assert.Equal(("SHIP NAVIGATION ERROR\n\nSCP: FOUNDATION HAS DISABLED THIS FUNCTION!\n\n", "ERROR"), (route.displayText, route.terminalEvent));
+        Assert.Equal(("SHIP NAVIGATION ERROR\n\nSCP: FOUNDATION HAS DISABLED THIS FUNCTION!\n\n", "ERROR"), (Terminal.currentNode.displayText, Terminal.currentNode.terminalEvent));
         StartOfRoundPatch.RunningLife = false;
         Terminal.LoadNewNodeIfAffordable(shovel);
         Assert.Same(shovel, Terminal.currentNode);
+        Terminal.LoadNewNodeIfAffordable(route);
+        Assert.Equal(("Routing autopilot to 85 Rend.", null), (Terminal.currentNode.displayText, Terminal.currentNode.terminalEvent));
     }
 
     [Fact]
