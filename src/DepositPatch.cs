@@ -16,18 +16,18 @@ namespace SCP_LethalOperation.Patches
             else
             {
                 int CorpseCount = 0;
-                int TaxCount = 0;
+                int TaxAmount = 0;
                 for (int i = 0; i < __instance.itemsOnCounter.Count; i++)
                 {
                     if ((__instance.itemsOnCounter[i].itemProperties.itemName.ToUpper().Contains("DEAD") || __instance.itemsOnCounter[i].itemProperties.itemName.ToUpper().Contains("CORPSE")) && __instance.itemsOnCounter[i].itemProperties.isScrap)
                     {
                         CorpseCount += 1;
-                        TaxCount += (int)((__instance.itemsOnCounter[i].scrapValue) * .35);
+                        TaxAmount += (int)((__instance.itemsOnCounter[i].scrapValue) * .35);
                     }
                 }
                 if (CorpseCount > 0)
                 {
-                    int FinalCharge = (30 * CorpseCount) + TaxCount;
+                    int FinalCharge = (30 * CorpseCount) + TaxAmount;
                     HUDManager.Instance.globalNotificationText.text = "SCP: FOUNDATION ALERT\n" +
                         "FINED " + FinalCharge.ToString() + " CREDITS FOR CORPSES!";
                     HUDManager.Instance.globalNotificationAnimator.SetTrigger("TriggerNotif");

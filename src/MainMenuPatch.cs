@@ -29,7 +29,7 @@ namespace SCP_LethalOperation.Patches
             {
                 if (SCPBase.Decals != null)
                 {
-                    var newSprite2 = Sprite.Create(SCPBase.Decals, new Rect(0f, 0f, SCPBase.Decals.width, SCPBase.Decals.height), new Vector2(0.5f, 0.5f));
+                    var newSprite = Sprite.Create(SCPBase.Decals, new Rect(0f, 0f, SCPBase.Decals.width, SCPBase.Decals.height), new Vector2(0.5f, 0.5f));
                     GameObject menu = __instance.transform.parent.gameObject;
                     Transform headerim = menu.transform.Find("MenuContainer/MainButtons/HeaderImage");
 
@@ -38,7 +38,7 @@ namespace SCP_LethalOperation.Patches
                         Image img = headerim.gameObject.GetComponent<Image>();
                         if (img != null)
                         {
-                            img.sprite = newSprite2;
+                            img.sprite = newSprite;
                             RectTransform rect = headerim.GetComponent<RectTransform>();
                             rect.anchorMin = new Vector2(0, 0);
                             rect.anchorMax = new Vector2(1, 1);
@@ -56,7 +56,7 @@ namespace SCP_LethalOperation.Patches
                             Image img = background.GetComponent<Image>();
                             if (img != null)
                             {
-                                img.sprite = newSprite2;
+                                img.sprite = newSprite;
                                 RectTransform rect = background.GetComponent<RectTransform>();
 
                                 rect.anchorMin = new Vector2(0, 0);
@@ -69,12 +69,12 @@ namespace SCP_LethalOperation.Patches
                     }
                 }
 
-                if (SCPBase.SoundFX != null)
+                if (SCPBase.MenuMusic != null)
                 {
                     AudioSource source = __instance.MenuAudio;
                     source.Stop();
-                    __instance.menuMusic = SCPBase.SoundFX[0];
-                    source.clip = SCPBase.SoundFX[0];
+                    __instance.menuMusic = SCPBase.MenuMusic[0];
+                    source.clip = SCPBase.MenuMusic[0];
 
 
                     source.Play();

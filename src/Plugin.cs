@@ -17,19 +17,19 @@ namespace SCP_LethalOperation
     {
         public const string Plugin_Name = "SCP: Lethal Operation";
         public const string Plugin_Ver = "0.1.0";
-        public const string Plugin_UI = "beldavan.SCPLethalOperation";
+        public const string Plugin_GUID = "beldavan.SCPLethalOperation";
 
     }
 
-    [BepInPlugin(InternalInfo.Plugin_UI, InternalInfo.Plugin_Name, InternalInfo.Plugin_Ver)]
+    [BepInPlugin(InternalInfo.Plugin_GUID, InternalInfo.Plugin_Name, InternalInfo.Plugin_Ver)]
     public class SCPBase : BaseUnityPlugin
     {
         public static SCPBase Instance;
         public static ManualLogSource mls;
         public static Texture2D Decals;
         public static AssetBundle DecalBundle;
-        public static List<AudioClip> SoundFX;
-        public static List<AudioClip> SoundFX2;
+        public static List<AudioClip> MenuMusic;
+        public static List<AudioClip> ShipBackgroundAudio;
         public static List<AudioClip> StepsSFX;
         public static List<AudioClip> MetalStepsSFX;
         public static List<AudioClip> GrassStepsSFX;
@@ -40,7 +40,7 @@ namespace SCP_LethalOperation
         public static AudioClip ShipFired;
         public static AudioClip LastDay;
         public static AudioClip LastDayAnnounce;
-        readonly Harmony harmony = new(InternalInfo.Plugin_UI);
+        readonly Harmony harmony = new(InternalInfo.Plugin_GUID);
         private void Awake()
         {
             mls = base.Logger;
@@ -60,10 +60,10 @@ namespace SCP_LethalOperation
         {
             string PluginLocation = Instance.Info.Location;
             PluginLocation = PluginLocation.TrimEnd("SCP_LethalOperation.dll".ToCharArray());
-            var MenuFolder = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_menumusic");
-            if (MenuFolder != null)
+            var MenuMusicBundle = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_menumusic");
+            if (MenuMusicBundle != null)
             {
-                SoundFX = MenuFolder.LoadAllAssets<AudioClip>().ToList();
+                MenuMusic = MenuMusicBundle.LoadAllAssets<AudioClip>().ToList();
             }
             else
             {
@@ -76,64 +76,64 @@ namespace SCP_LethalOperation
         {
             string PluginLocation = Instance.Info.Location;
             PluginLocation = PluginLocation.TrimEnd("SCP_LethalOperation.dll".ToCharArray());
-            var MenuFolder = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_shipbg");
-            var MenuFolder2 = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_shipintros");
-            var MenuFolder3 = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_fired");
-            var MenuFolder4 = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_alarms");
-            var MenuFolder5 = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_radiomusic");
-            var MenuFolder6 = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_lastdaydread");
-            var MenuFolder7 = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_finalday");
-            if (MenuFolder != null)
+            var ShipBackgroundBundle = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_shipbg");
+            var ShipIntrosBundle = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_shipintros");
+            var FiredBundle = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_fired");
+            var AlarmsBundle = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_alarms");
+            var RadioMusicBundle = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_radiomusic");
+            var LastDayDreadBundle = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_lastdaydread");
+            var FinalDayBundle = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_finalday");
+            if (ShipBackgroundBundle != null)
             {
-                SoundFX2 = MenuFolder.LoadAllAssets<AudioClip>().ToList();
+                ShipBackgroundAudio = ShipBackgroundBundle.LoadAllAssets<AudioClip>().ToList();
             }
             else
             {
                 mls.LogWarning("Ship audio failed to load...");
             }
-            if (MenuFolder2 != null)
+            if (ShipIntrosBundle != null)
             {
-                ShipIntros = MenuFolder2.LoadAllAssets<AudioClip>().ToList();
+                ShipIntros = ShipIntrosBundle.LoadAllAssets<AudioClip>().ToList();
             }
             else
             {
                 mls.LogWarning("Ship Intros failed to load...");
             }
-            if (MenuFolder3 != null)
+            if (FiredBundle != null)
             {
-                ShipFired = MenuFolder3.LoadAsset<AudioClip>("scpradio6.ogg");
+                ShipFired = FiredBundle.LoadAsset<AudioClip>("scpradio6.ogg");
             }
             else
             {
                 mls.LogWarning("Ship Intros failed to load...");
             }
-            if (MenuFolder4 != null)
+            if (AlarmsBundle != null)
             {
-                ShipAlarm = MenuFolder4.LoadAsset<AudioClip>("RadioAlarm.ogg");
+                ShipAlarm = AlarmsBundle.LoadAsset<AudioClip>("RadioAlarm.ogg");
             }
             else
             {
                 mls.LogWarning("Ship alarm failed to load...");
             }
-            if (MenuFolder5 != null)
+            if (RadioMusicBundle != null)
             {
-                RadioMusic = MenuFolder5.LoadAsset<AudioClip>("scpradio0.ogg");
+                RadioMusic = RadioMusicBundle.LoadAsset<AudioClip>("scpradio0.ogg");
             }
             else
             {
                 mls.LogWarning("Radio BG failed to load...");
             }
-            if (MenuFolder6 != null)
+            if (LastDayDreadBundle != null)
             {
-                LastDay = MenuFolder6.LoadAsset<AudioClip>("GlacierDimension.ogg");
+                LastDay = LastDayDreadBundle.LoadAsset<AudioClip>("GlacierDimension.ogg");
             }
             else
             {
                 mls.LogWarning("Last Day Music failed to load...");
             }
-            if (MenuFolder7 != null)
+            if (FinalDayBundle != null)
             {
-                LastDayAnnounce = MenuFolder7.LoadAsset<AudioClip>("FinalDay.ogg");
+                LastDayAnnounce = FinalDayBundle.LoadAsset<AudioClip>("FinalDay.ogg");
             }
             else
             {
@@ -146,37 +146,37 @@ namespace SCP_LethalOperation
         {
             string PluginLocation = Instance.Info.Location;
             PluginLocation = PluginLocation.TrimEnd("SCP_LethalOperation.dll".ToCharArray());
-            var MenuFolder = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_normalsteps");
-            var MenuFolder2 = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_metalsteps");
-            var MenuFolder3 = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_grasssteps");
-            var MenuFolder4 = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_snowsteps");
-            if (MenuFolder != null)
+            var NormalStepsBundle = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_normalsteps");
+            var MetalStepsBundle = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_metalsteps");
+            var GrassStepsBundle = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_grasssteps");
+            var SnowStepsBundle = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_snowsteps");
+            if (NormalStepsBundle != null)
             {
-                StepsSFX = MenuFolder.LoadAllAssets<AudioClip>().ToList();
+                StepsSFX = NormalStepsBundle.LoadAllAssets<AudioClip>().ToList();
             }
             else
             {
                 mls.LogWarning("Normal footstep audio failed to load...");
             }
-            if (MenuFolder2 != null)
+            if (MetalStepsBundle != null)
             {
-                MetalStepsSFX = MenuFolder2.LoadAllAssets<AudioClip>().ToList();
+                MetalStepsSFX = MetalStepsBundle.LoadAllAssets<AudioClip>().ToList();
             }
             else
             {
                 mls.LogWarning("Metal footstep audio failed to load...");
             }
-            if (MenuFolder3 != null)
+            if (GrassStepsBundle != null)
             {
-                GrassStepsSFX = MenuFolder3.LoadAllAssets<AudioClip>().ToList();
+                GrassStepsSFX = GrassStepsBundle.LoadAllAssets<AudioClip>().ToList();
             }
             else
             {
                 mls.LogWarning("Grass footstep audio failed to load...");
             }
-            if (MenuFolder4 != null)
+            if (SnowStepsBundle != null)
             {
-                SnowStepsSFX = MenuFolder4.LoadAllAssets<AudioClip>().ToList();
+                SnowStepsSFX = SnowStepsBundle.LoadAllAssets<AudioClip>().ToList();
             }
             else
             {
@@ -188,10 +188,10 @@ namespace SCP_LethalOperation
         {
             string PluginLocation = Instance.Info.Location;
             PluginLocation = PluginLocation.TrimEnd("SCP_LethalOperation.dll".ToCharArray());
-            var MenuFolder = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_images");
-            if (MenuFolder != null)
+            var ImagesBundle = AssetBundle.LoadFromFile(PluginLocation + "scp_lo_images");
+            if (ImagesBundle != null)
             {
-                Decals = MenuFolder.LoadPersistentAsset<Texture2D>("SCPLogoMain2.png");
+                Decals = ImagesBundle.LoadPersistentAsset<Texture2D>("SCPLogoMain2.png");
             }
             else
             {

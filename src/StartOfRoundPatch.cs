@@ -40,9 +40,9 @@ namespace SCP_LethalOperation.Patches
                     {
                         source.clip = SCPBase.LastDay;
                     }
-                    else if (source.clip != SCPBase.SoundFX2[0])
+                    else if (source.clip != SCPBase.ShipBackgroundAudio[0])
                     {
-                        source.clip = SCPBase.SoundFX2[0];
+                        source.clip = SCPBase.ShipBackgroundAudio[0];
                     }
                     source.Play();
 
@@ -59,9 +59,9 @@ namespace SCP_LethalOperation.Patches
                         {
                             source.clip = SCPBase.LastDay;
                         }
-                        else if (source.clip != SCPBase.SoundFX2[0])
+                        else if (source.clip != SCPBase.ShipBackgroundAudio[0])
                         {
-                            source.clip = SCPBase.SoundFX2[0];
+                            source.clip = SCPBase.ShipBackgroundAudio[0];
                         }
 
                         source.Play();
@@ -74,9 +74,9 @@ namespace SCP_LethalOperation.Patches
                 {
                     if (objToSpawn.GetComponent<AudioSource>())
                     {
-                        AudioSource clip = objToSpawn.GetComponent<AudioSource>();
-                        clip.Stop();
-                        Object.Destroy(clip);
+                        AudioSource source = objToSpawn.GetComponent<AudioSource>();
+                        source.Stop();
+                        Object.Destroy(source);
                     }
                 }
             }

@@ -50,12 +50,12 @@ public class JobTests
         var log = new StringWriter();
         File.Move(bundle, bundle + ".away");
         Console.SetOut(log);
-        SCPBase.SoundFX = null;
+        SCPBase.MenuMusic = null;
         Plugin.SetupMenuAudio();
         Console.SetOut(console);
         File.Move(bundle + ".away", bundle);
         Assert.Contains("[Warning:SCP: Lethal Operation] Main Menu Theme failed to load...", log.ToString());
-        Assert.Null(SCPBase.SoundFX);
+        Assert.Null(SCPBase.MenuMusic);
         Plugin.SetupMenuAudio();
     }
 
@@ -82,7 +82,7 @@ public class JobTests
             Assert.Equal((new Vector2(0f, 0f), new Vector2(1f, 1f), Vector2.zero, Vector2.zero), (rect.anchorMin, rect.anchorMax, rect.offsetMin, rect.offsetMax));
             Assert.Equal(new Vector3(1.1f, 1.1f, 0f), rect.localScale);
         }
-        Assert.Equal((SCPBase.SoundFX[0], SCPBase.SoundFX[0], true), (menu.menuMusic, menu.MenuAudio.clip, menu.MenuAudio.isPlaying));
+        Assert.Equal((SCPBase.MenuMusic[0], SCPBase.MenuMusic[0], true), (menu.menuMusic, menu.MenuAudio.clip, menu.MenuAudio.isPlaying));
     }
 
     [Fact]
@@ -102,7 +102,7 @@ public class JobTests
         TimeOfDay.Instance.daysUntilDeadline = 3;
         Host.Frame(Round, false, "on the moon");
         AudioSource source = Host.Frame(Round, true, "in the ship");
-        Assert.Equal((SCPBase.SoundFX2[0], true, 0.2f, true), (source.clip, source.loop, source.volume, source.isPlaying));
+        Assert.Equal((SCPBase.ShipBackgroundAudio[0], true, 0.2f, true), (source.clip, source.loop, source.volume, source.isPlaying));
         Assert.Null(Host.Frame(Round, false, "on the moon"));
         Assert.False(source.isPlaying);
         Assert.True(source == null);
