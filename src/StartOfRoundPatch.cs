@@ -146,11 +146,9 @@ namespace SCP_LethalOperation.Patches
         [ClientRpc]
         public static bool AddExtraLifeline(StartOfRound __instance)
         {
-            NetworkManager networkManager = __instance.NetworkManager;
-
             if (DidGiveLife == false)
             {
-                if (networkManager.IsHost)
+                if (__instance.NetworkManager.IsHost)
                 {
                     __instance.StartCoroutine(GiveLifeSystem(__instance));
                 }

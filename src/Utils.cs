@@ -41,8 +41,7 @@ namespace Additional.Utils
         }
         public static AssetBundle LoadBundleFromInternalAssembly(string filename, Assembly assembly)
         {
-            var bundle = AssetBundle.LoadFromMemory(GetResourceBytes(filename, assembly));
-            return bundle;
+            return AssetBundle.LoadFromMemory(GetResourceBytes(filename, assembly));
         }
     }
     public static class AssetBundleExtension
