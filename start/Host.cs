@@ -132,7 +132,7 @@ public static class Host
 
     static void Main()
     {
-        Console.WriteLine("== J1 plugin load");
+        Console.WriteLine("== plugin load");
         LoadPlugin();
         Console.WriteLine("  patched: " + string.Join(", ", Harmony.GetAllPatchedMethods().Select(method => method.DeclaringType.Name + "." + method.Name)));
         foreach (var field in typeof(SCPBase).GetFields().Where(field => field.FieldType == typeof(List<AudioClip>) || field.FieldType == typeof(AudioClip) || field.FieldType == typeof(Texture2D)))
@@ -140,14 +140,14 @@ public static class Host
             Console.WriteLine($"  {field.Name}: {Show(field.GetValue(null))}");
         }
 
-        Console.WriteLine("== J2 main-menu reskin: MenuManager.Start");
+        Console.WriteLine("== main-menu reskin: MenuManager.Start");
         MenuManager menu = BuildMenu(false);
         menu.Start();
         ShowImage("header image", menu.transform.parent.Find("MenuContainer/MainButtons/HeaderImage"));
         ShowImage("loading screen", menu.transform.parent.Find("MenuContainer/LoadingScreen/Image"));
         Console.WriteLine($"  menu music: {menu.MenuAudio.clip.name}, playing {menu.MenuAudio.isPlaying}");
 
-        Console.WriteLine("== J3, J4 ship ambience and sounds: StartOfRound.Update");
+        Console.WriteLine("== ship ambience and sounds: StartOfRound.Update");
         StartOfRound round = BuildShip();
         Frame(round, true, "in the ship");
         Console.WriteLine("  footsteps: " + string.Join("; ", round.footstepSurfaces.Select((surface, i) => $"{i} {Show(surface.clips)}")));
@@ -158,31 +158,31 @@ public static class Host
         TimeOfDay.Instance.daysUntilDeadline = 0;
         Frame(round, true, "back in the ship, deadline reached");
 
-        Console.WriteLine("== J5 ship intro speech: StartOfRound.firstDayAnimation");
+        Console.WriteLine("== ship intro speech: StartOfRound.firstDayAnimation");
         TimeOfDay.Instance.daysUntilDeadline = 3;
         round.StartCoroutine(round.firstDayAnimation());
         Console.WriteLine($"  intro speech {round.shipIntroSpeechSFX.name}, speaker playing {round.speakerAudioSource.isPlaying}");
 
-        Console.WriteLine("== J6 intro on landing ready: StartOfRound.SetShipReadyToLand, speaker silent");
+        Console.WriteLine("== intro on landing ready: StartOfRound.SetShipReadyToLand, speaker silent");
         round.speakerAudioSource.Stop();
         round.SetShipReadyToLand();
         Console.WriteLine($"  speaker plays {round.speakerAudioSource.clip.name}: {round.speakerAudioSource.isPlaying}");
 
-        Console.WriteLine("== J7 extra lifeline: StartOfRound.FirePlayersAfterDeadlineClientRpc, as host, deadline reached");
+        Console.WriteLine("== extra lifeline: StartOfRound.FirePlayersAfterDeadlineClientRpc, as host, deadline reached");
         TimeOfDay.Instance.daysUntilDeadline = 0;
         round.allPlayersDead = true;
         Fire(round, "first");
 
-        Console.WriteLine("== J9 terminal lock: Terminal.LoadNewNodeIfAffordable, while the lifeline runs");
+        Console.WriteLine("== terminal lock: Terminal.LoadNewNodeIfAffordable, while the lifeline runs");
         Terminal terminal = Object.FindObjectOfType<Terminal>();
         var rend = new TerminalNode { displayText = "Routing autopilot to 85 Rend.", buyRerouteToMoon = 5 };
         Route(terminal, rend, "route to a moon");
         Route(terminal, new TerminalNode { displayText = "Ordered 1 shovel." }, "buy a shovel");
 
-        Console.WriteLine("== J7 second firing");
+        Console.WriteLine("== second firing");
         Fire(round, "second");
 
-        Console.WriteLine("== J8 end-of-game cleanup: StartOfRound.EndOfGame, deadline reached");
+        Console.WriteLine("== end-of-game cleanup: StartOfRound.EndOfGame, deadline reached");
         TimeOfDay.Instance.daysUntilDeadline = 0;
         round.StartCoroutine(round.EndOfGame());
         Console.WriteLine($"  RunningLife {StartOfRoundPatch.RunningLife}, WentToCompany {StartOfRoundPatch.WentToCompany}, DidGiveLife {StartOfRoundPatch.DidGiveLife}, days left {TimeOfDay.Instance.daysUntilDeadline}");
@@ -190,14 +190,14 @@ public static class Host
         Route(terminal, rend, "route to a moon, no lifeline running");
         Fire(round, "third");
 
-        Console.WriteLine("== J10 corpse tax: DepositItemsDesk.SellItemsOnServer, on the server");
+        Console.WriteLine("== corpse tax: DepositItemsDesk.SellItemsOnServer, on the server");
         DepositItemsDesk desk = BuildDesk();
         int before = terminal.groupCredits;
         desk.SellItemsOnServer();
         Console.WriteLine($"  notification: {HUDManager.Instance.globalNotificationText.text.Replace('\n', ' ')}");
         Console.WriteLine($"  warning sound playing {HUDManager.Instance.UIAudio.isPlaying}; credits {before} -> {terminal.groupCredits}; left on the counter: {string.Join(", ", desk.itemsOnCounter.Select(item => item.itemProperties.itemName))}");
 
-        Console.WriteLine("== J7 a new save in the same session: StartOfRound.Awake, then the deadline is reached");
+        Console.WriteLine("== a new save in the same session: StartOfRound.Awake, then the deadline is reached");
         round = BuildShip();
         TimeOfDay.Instance.daysUntilDeadline = 0;
         Fire(round, "first");

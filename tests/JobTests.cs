@@ -34,7 +34,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J1_PluginLoadPatchesTheGameAndFillsItsFieldsFromTheBundles()
+    public void PluginLoadPatchesTheGameAndFillsItsFieldsFromTheBundles()
     {
         Assert.Equal(9, Harmony.GetAllPatchedMethods().Count());
         Assert.Equal(6, SCPBase.ShipIntros.Count);
@@ -43,7 +43,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J1_MissingBundleLogsItsWarningAndLeavesItsFieldEmpty()
+    public void MissingBundleLogsItsWarningAndLeavesItsFieldEmpty()
     {
         string bundle = Path.Combine(Path.GetDirectoryName(Plugin.Info.Location), "scp_lo_menumusic");
         TextWriter console = Console.Out;
@@ -60,7 +60,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_EmbeddedBundleLoadsAndItsAssetIsKeptLoaded()
+    public void EmbeddedBundleLoadsAndItsAssetIsKeptLoaded()
     {
         AssetBundle bundle = BundleUtilities.LoadBundleFromInternalAssembly("scp_lo_images", typeof(JobTests).Assembly);
         Texture2D logo = bundle.LoadPersistentAsset<Texture2D>("SCPLogoMain2.png");
@@ -69,7 +69,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_MenuStartShowsTheLogoAndPlaysTheMenuMusic()
+    public void MenuStartShowsTheLogoAndPlaysTheMenuMusic()
     {
         MenuManager menu = Host.BuildMenu(false);
         menu.Start();
@@ -86,7 +86,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_InitSceneMenuIsLeftAsItWas()
+    public void InitSceneMenuIsLeftAsItWas()
     {
         MenuManager menu = Host.BuildMenu(true);
         AudioClip music = menu.MenuAudio.clip;
@@ -96,7 +96,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3_ShipAmbienceLoopsInTheShipIsRemovedOutsideAndTurnsToDreadAtTheDeadline()
+    public void ShipAmbienceLoopsInTheShipIsRemovedOutsideAndTurnsToDreadAtTheDeadline()
     {
         ResetLifeline();
         TimeOfDay.Instance.daysUntilDeadline = 3;
@@ -111,7 +111,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_UpdateReplacesFootstepsButSurfaceSixAndTheShipSounds()
+    public void UpdateReplacesFootstepsButSurfaceSixAndTheShipSounds()
     {
         Host.Frame(Round, true, "in the ship");
         string[] steps = { "Normal", "Normal", "Metal", "Metal", "Grass", "Normal", "game step 6", "Normal", "Snow", "Normal", "Normal", "Normal" };
@@ -120,7 +120,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_FirstDayAnimationSpeaksAnIntroOnlyWhileDaysRemain()
+    public void FirstDayAnimationSpeaksAnIntroOnlyWhileDaysRemain()
     {
         Round.shipIntroSpeechSFX = null;
         TimeOfDay.Instance.daysUntilDeadline = 0;
@@ -133,7 +133,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_ShipReadyToLandPlaysAnIntroOnlyOnASilentSpeaker()
+    public void ShipReadyToLandPlaysAnIntroOnlyOnASilentSpeaker()
     {
         TimeOfDay.Instance.daysUntilDeadline = 3;
         Round.speakerAudioSource.clip = null;
@@ -147,7 +147,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_FirstFiringGivesALifeOnAMoonAndTheSecondSendsTheShipToTheCompany()
+    public void FirstFiringGivesALifeOnAMoonAndTheSecondSendsTheShipToTheCompany()
     {
         ResetLifeline();
         Terminal.groupCredits = 500;
@@ -163,7 +163,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_OnAClientTheLifelineDoesNotStartAndTheCrewIsNotFired()
+    public void OnAClientTheLifelineDoesNotStartAndTheCrewIsNotFired()
     {
         ResetLifeline();
         NetworkManager.Singleton.IsHost = false;
@@ -173,7 +173,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_EndOfGameAfterTheCompanyTripCleansUpAndTheNextFiringFiresTheCrewUntilANewSave()
+    public void EndOfGameAfterTheCompanyTripCleansUpAndTheNextFiringFiresTheCrewUntilANewSave()
     {
         ResetLifeline();
         StartOfRoundPatch.RunningLife = StartOfRoundPatch.WentToCompany = true;
@@ -188,7 +188,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J9_WhileTheLifelineRunsRoutesShowAnErrorAndPurchasesDoNothing()
+    public void WhileTheLifelineRunsRoutesShowAnErrorAndPurchasesDoNothing()
     {
         var shovel = new TerminalNode { displayText = "Ordered 1 shovel." };
         var route = new TerminalNode { displayText = "Routing autopilot to 85 Rend.", buyRerouteToMoon = 5 };
@@ -206,7 +206,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_SellingCorpsesOnTheServerIsFined()
+    public void SellingCorpsesOnTheServerIsFined()
     {
         DepositItemsDesk desk = Host.BuildDesk();
         Terminal.groupCredits = 200;
@@ -217,7 +217,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_AClientSkipsTheSale()
+    public void AClientSkipsTheSale()
     {
         DepositItemsDesk desk = Host.BuildDesk();
         Terminal.groupCredits = 200;
